@@ -10,7 +10,7 @@ namespace RWAutoCaravanEquip
     {
         public List<string> SearchData = new List<string>();
         public string Desc = null;
-        public PresetSearchType searchType = PresetSearchType.Named;
+        public PresetSearchType searchType = PresetSearchType.ExactNamed;
         public bool NamedDefault = false;
 
         public void ExposeData()
@@ -46,7 +46,7 @@ namespace RWAutoCaravanEquip
         public bool ValidRule(IRule Rule)
         {
             string desc = PresetUtility.AfterPrefix(Rule);
-            if (searchType == PresetSearchType.Named)
+            if (searchType == PresetSearchType.ExactNamed)
             {
                 // The XOR with the negated flag inverts the match when NamedDefault is true: a
                 // named list then turns on every rule that isn't named. Names are lowercased to
