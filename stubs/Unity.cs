@@ -62,12 +62,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A texture loaded from a mod's Textures folder; only its path is kept.
+    /// A texture found in a mod's Textures folder; it holds no pixels.
     /// </summary>
     public class Texture2D
-    {
-        public string name;
-    }
+    { }
 
     public static class GUI
     {

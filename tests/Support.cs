@@ -10,7 +10,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// A window that draws what a test hands it, as the library's rule editor or filter column does.
+    /// A window, opened at once, that draws what a test hands it, as the library's rule editor or
+    /// filter column does.
     /// </summary>
     internal class Host : Window
     {
