@@ -129,11 +129,12 @@ namespace RWAutoCaravanEquip
         {
             if (e.index != -1)
             {
-                // Right-clicking an empty slot creates a preset in it and makes it current.
+                // Right-clicking an empty slot creates a preset in it, and in the same slot of the
+                // saved list, and makes it current.
                 if (sender[e.index].Item == null)
                 {
                     sender[e.index].Item = new PresetContainer();
-                    current = sender[e.index].Item;
+                    current = MapComp.Presets[e.index] = sender[e.index].Item;
                 }
                 sender.ChangeSelected(e.index);
             }

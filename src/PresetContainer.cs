@@ -48,9 +48,9 @@ namespace RWAutoCaravanEquip
             string desc = PresetUtility.AfterPrefix(Rule);
             if (searchType == PresetSearchType.ExactNamed)
             {
-                // The XOR with the negated flag inverts the match when NamedDefault is true: a
-                // named list then turns on every rule that isn't named. Names are lowercased to
-                // match the lowercased rule text.
+                // The XOR with the negated flag inverts the match when NamedDefault is false: the
+                // list then holds the rules to switch off. Names are lowercased to match the
+                // lowercased rule text.
                 if (SearchData.Any(x => x.ToLowerInvariant() == desc) ^ !NamedDefault)
                     return true;
             }

@@ -60,6 +60,21 @@ namespace Tests
         }
 
         [Fact]
+        public void PresetMadeInAnEmptySlotIsSavedInThatSlot()
+        {
+            Map map = Colony.NewGame();
+            AEMapComp comp = AEMapComp.GetSingleton(map);
+            PresetContainer kept = new PresetContainer { Desc = "Kept" };
+            comp.Presets.AddRange(new[] { null, kept });
+            Find.WindowStack.Add(new AEPresetSettings(map));
+
+            Root.Click("", true);
+            Root.Type("RWAutoSell.RuleDesc".Translate(), "Trip");
+
+            Assert.Equal(new[] { "Trip", "Kept" }, comp.Presets.Select(p => p.Desc));
+        }
+
+        [Fact]
         public void ValidRuleFollowsTheSearchType()
         {
             NamedRule trip = new NamedRule { Label = "Food;Trip: meals" };
