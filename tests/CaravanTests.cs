@@ -11,7 +11,7 @@ using static Tests.Rules;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 1 to 4: the mod loads, and the form-caravan dialog gets its supplies from the rules.
+    /// The mod loads, and the form-caravan dialog gets its supplies from the rules.
     /// </summary>
     public class CaravanTests
     {

@@ -9,7 +9,7 @@ using static Example.Colony;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 9 and 10: the weapon and apparel filters and their widgets.
+    /// The weapon and apparel filters and their widgets.
     /// </summary>
     public class FilterTests
     {

@@ -12,7 +12,7 @@ using static Tests.Rules;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 8 and 11: editing a rule as the library's rule editor does, and saving and loading.
+    /// Editing a rule as the library's rule editor does, and saving and loading.
     /// </summary>
     public class RuleTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 5 to 7: the preset window, the map options and the rule wizard.
+    /// The preset window, the map options and the rule wizard.
     /// </summary>
     public class WindowTests
     {
