@@ -162,16 +162,16 @@ namespace RWAutoCaravanEquip
                             // are drawn; the later cast expects the type that matches the tag.
                             if (CurrentChoice.TagValue[t] == null)
                                 CurrentChoice.TagValue[t] = 0;
-                            int _vint = (int)CurrentChoice.TagValue[t];
-                            ASWidgets.AlignedTextBox(Table.GetRectangle(0, t), "RWAutoSell.Quantity".Translate(), ref _vint, ref cache, 0, int.MaxValue);
-                            CurrentChoice.TagValue[t] = _vint;
+                            int quantity = (int)CurrentChoice.TagValue[t];
+                            ASWidgets.AlignedTextBox(Table.GetRectangle(0, t), "RWAutoSell.Quantity".Translate(), ref quantity, ref cache, 0, int.MaxValue);
+                            CurrentChoice.TagValue[t] = quantity;
                             break;
                         case "Weight":
                             if (CurrentChoice.TagValue[t] == null)
                                 CurrentChoice.TagValue[t] = 0f;
-                            float _vfloat = (float)CurrentChoice.TagValue[t];
-                            ASWidgets.AlignedTextBox(Table.GetRectangle(0, t), "RWAutoSell.MaxWeight".Translate(), ref _vfloat, ref cache, 0, int.MaxValue);
-                            CurrentChoice.TagValue[t] = _vfloat;
+                            float weight = (float)CurrentChoice.TagValue[t];
+                            ASWidgets.AlignedTextBox(Table.GetRectangle(0, t), "RWAutoSell.MaxWeight".Translate(), ref weight, ref cache, 0, int.MaxValue);
+                            CurrentChoice.TagValue[t] = weight;
                             break;
                     }
                     // The edit buffer is written back for every tag, so partly typed text survives

@@ -176,10 +176,10 @@ namespace RWAutoCaravanEquip
                 if (File.Exists(path))
                 {
                     XDocument Doc = XDocument.Load(path);
-                    XElement Root_1 = Doc.Element("Root");
-                    if (Root_1 != null)
+                    XElement RootElement = Doc.Element("Root");
+                    if (RootElement != null)
                     {
-                        Root.Choices = GetChoices(Root_1);
+                        Root.Choices = GetChoices(RootElement);
                     }
                 }
             }
@@ -201,9 +201,9 @@ namespace RWAutoCaravanEquip
             if (Choices.IsEmpty)
                 return _choices;
             
-            IEnumerable<XElement> Choices_1 = Choices.Elements("Choice");
+            IEnumerable<XElement> ChoiceElements = Choices.Elements("Choice");
 
-            foreach (var Choice in Choices_1)
+            foreach (var Choice in ChoiceElements)
             {
                 WizChoice NewWizChoice = new WizChoice();
 
@@ -229,13 +229,13 @@ namespace RWAutoCaravanEquip
                     XElement filroot = Choice.Element("FilterRoot");
                     if (filroot != null)
                         NewWizChoice.FilterRoot = XmlConvert.ToInt32(filroot.Value);
-                    XElement fils_1 = Choice.Element("FilterData");
-                    if (fils_1 != null)
+                    XElement filterData = Choice.Element("FilterData");
+                    if (filterData != null)
                     {
-                        if (!fils_1.IsEmpty)
+                        if (!filterData.IsEmpty)
                         {
-                            IEnumerable<XElement> fils_2 = fils_1.Elements("Data");
-                            foreach (var dat in fils_2)
+                            IEnumerable<XElement> dataElements = filterData.Elements("Data");
+                            foreach (var dat in dataElements)
                             {
                                 NewWizChoice.FilterData.Add(dat.Value);
                                 // Each data entry is stored on the choice and on its filter
