@@ -151,15 +151,14 @@ namespace RWAutoCaravanEquip
 
             var r1 = table.GetRectangle(0, 0);
             var r2 = table.GetRectangle(1, 0, 2);
-            r2.height -= UnityEngine.Mathf.Round(30f);
-            var y = 90;
+            r2.height -= 30f;
             Rect r3, r4;
-            table.SplitRectangle(r2, y, out r3, out r4);
+            table.SplitRectangle(r2, 90, out r3, out r4);
 
             Widgets.DrawBox(r1);
 
             var rleft = r1.TopPartPixels(30f);
-            var rright = r1.BottomPartPixels(r1.height - UnityEngine.Mathf.Round(35f));
+            var rright = r1.BottomPartPixels(r1.height - 35f);
 
             var table2 = new ASTable(new Rect(inRect.x, r4.yMax, inRect.width, 30f), 2, 1, 0, 0, fallBackSize: false);
 

@@ -174,7 +174,7 @@ namespace RWAutoCaravanEquip
                                 quant = (int)Choices.TagValue[i];
                             }
                             Quant_ = quant;
-                            RuleLabel += $"{Quant_.ToString()} - ";
+                            RuleLabel += $"{Quant_} - ";
                             break;
                         case "Weight":
                             var weight = 0f;
@@ -254,8 +254,7 @@ namespace RWAutoCaravanEquip
                 list.Add(new FloatMenuOption(
                     "RWAutoSell.AEComformLate".Translate(), delegate { NodeWipe(); ProcessLast_ = true; Conform = ConformType.Late; }));
 
-                var Float = new FloatMenu(list);
-                Find.WindowStack.Add(Float);
+                Find.WindowStack.Add(new FloatMenu(list));
             }
 
             if (Conform != ConformType.FreeForm)

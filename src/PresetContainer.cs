@@ -31,14 +31,13 @@ namespace RWAutoCaravanEquip
         {
             foreach (T Rule in comp.Rules)
             {
-                IRule RuleCast = Rule;
-                if (ValidRule(RuleCast))
+                if (ValidRule(Rule))
                 {
-                    RuleCast.Active = true;
+                    Rule.Active = true;
                 }
                 else
                 {
-                    RuleCast.Active = false;
+                    Rule.Active = false;
                 }
             }
         }

@@ -78,7 +78,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Round(float f) => (float)Math.Round(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     }
 }
