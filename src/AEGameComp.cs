@@ -57,10 +57,10 @@ namespace RWAutoCaravanEquip
             {
                 if (Current.ProgramState == ProgramState.Playing)
                 {
-                    var Game = Current.Game.GetComponent<AEGameComp>();
-                    if (Game != null && Game.DoubleRoute != value)
+                    var gameComp = Current.Game.GetComponent<AEGameComp>();
+                    if (gameComp != null && gameComp.DoubleRoute != value)
                     {
-                        Game.DoubleRoute = value;
+                        gameComp.DoubleRoute = value;
                     }
                 }
             }

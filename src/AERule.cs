@@ -227,22 +227,22 @@ namespace RWAutoCaravanEquip
             Widgets.Label(rect, "RWAutoSell.AEType".Translate(type));
             GenUI.ResetLabelAlign();
 
-            var unintableleft = new ASTable(new Rect(inrect.x, inrect.y + 30f, inrect.width, 60f), 5, 2, 5f, 5f);
+            var valueTable = new ASTable(new Rect(inrect.x, inrect.y + 30f, inrect.width, 60f), 5, 2, 5f, 5f);
 
             // Minimum 0 stops negative limits being typed.
-            ASWidgets.AlignedTextBox(unintableleft.GetRectangle(0, 0), "RWAutoSell.Quantity".Translate(), ref Quant_, ref QCache, minValue: 0);
-            ASWidgets.AlignedTextBox(unintableleft.GetRectangle(1, 0), "RWAutoSell.MaxWeight".Translate(), ref MaxWeight_, ref MWCache, minValue: 0);
+            ASWidgets.AlignedTextBox(valueTable.GetRectangle(0, 0), "RWAutoSell.Quantity".Translate(), ref Quant_, ref QCache, minValue: 0);
+            ASWidgets.AlignedTextBox(valueTable.GetRectangle(1, 0), "RWAutoSell.MaxWeight".Translate(), ref MaxWeight_, ref MWCache, minValue: 0);
             if (Conform == ConformType.FreeForm || Conform == ConformType.Per)
             {
-                ASWidgets.AlignedTextBox(unintableleft.GetRectangle(2, 0), "RWAutoSell.Days".Translate(), ref Days_, ref DCache, minValue: 0);
-                Widgets.CheckboxLabeled(unintableleft.GetRectangle(3, 0), "RWAutoSell.RouteDays".Translate(), ref MapDays_);
+                ASWidgets.AlignedTextBox(valueTable.GetRectangle(2, 0), "RWAutoSell.Days".Translate(), ref Days_, ref DCache, minValue: 0);
+                Widgets.CheckboxLabeled(valueTable.GetRectangle(3, 0), "RWAutoSell.RouteDays".Translate(), ref MapDays_);
             }
             if (Conform == ConformType.FreeForm)
             {
-                Widgets.CheckboxLabeled(unintableleft.GetRectangle(4, 0), "RWAutoSell.ProcessLast".Translate(), ref ProcessLast_);
+                Widgets.CheckboxLabeled(valueTable.GetRectangle(4, 0), "RWAutoSell.ProcessLast".Translate(), ref ProcessLast_);
             }
 
-            if (Widgets.ButtonText(unintableleft.GetRectangle(0, 1), "RWAutoSell.AEConformType".Translate(), true, false, true))
+            if (Widgets.ButtonText(valueTable.GetRectangle(0, 1), "RWAutoSell.AEConformType".Translate(), true, false, true))
             {
                 var list = new List<FloatMenuOption>();
                 list.Add(new FloatMenuOption(
@@ -275,11 +275,11 @@ namespace RWAutoCaravanEquip
 
                 if (CheckEdit())
                 {
-                    Widgets.Label(unintableleft.GetRectangle(1, 1, 3), "RWAutoSell.AEComform".Translate(type2));
+                    Widgets.Label(valueTable.GetRectangle(1, 1, 3), "RWAutoSell.AEComform".Translate(type2));
                 }
                 else
                 {
-                    Widgets.Label(unintableleft.GetRectangle(1, 1, 3), "RWAutoSell.AENotComform".Translate(type2));
+                    Widgets.Label(valueTable.GetRectangle(1, 1, 3), "RWAutoSell.AENotComform".Translate(type2));
                 }
                 
             }
